@@ -20,7 +20,7 @@ namespace GALREVAN.MvcModules.UserAuth.Models
         public new PortalSetting PortalSetting { get; set; }
 
     }
-    public class UiUserAuthenticationProviderViewModel
+    public class UiUserAuthenticationProviderViewModel : IUiUserAuthenticationProvider
     {
         public string ProviderName { get; set; }
         public string Title { get; set; }
