@@ -220,7 +220,7 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
 
                 if (string.IsNullOrEmpty(error))
                 {
-                    var userId = Guid.NewGuid();
+                    var userId = Guid.Parse(User.FindFirst("x-userId").Value);
                     returnUrl = Url.Content(portalSetting.UserLoginPageUrl);
                     await _userService.ChangePasswordAsync(appId, userId, viewModel.Password, RequestUserUtils.CreateRequestUser(appId, Guid.Empty));
                     var model = new UiNotificationViewModel
