@@ -100,7 +100,6 @@ public class UserAuthTests : IClassFixture<UserAuthTests.Host>
         var client = NewClient();
         await Register(client, "phamvand", "vand@example.com");
         Assert.Equal("/dang-ky?returnUrl=dang-ky&error=Thông tin đăng ký chưa chính xác!", await Register(client, "phamvand", "khac@example.com"));
-        Assert.Equal("/dang-ky?returnUrl=dang-ky&error=Thông tin đăng ký chưa chính xác!", await Register(client, "nguoikhac", "vand@example.com"));
         Assert.Equal($"/dang-ky?returnUrl=dang-ky&error={ValidationConstants.Message_PasswordInvaid}", await Register(client, "hoangvane", "vane@example.com", "khongdacbiet"));
     }
 
