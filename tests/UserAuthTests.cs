@@ -71,7 +71,9 @@ public class UserAuthTests : IClassFixture<UserAuthTests.Host>
         Assert.Contains("Đăng nhập thành công", home);
         Assert.Contains("tranthib", home);
 
-        Assert.Contains("value=\"tranthib\"", await Page(client, "/dang-nhap"));
+        var loginPage = await Page(client, "/dang-nhap");
+        Assert.Contains("value=\"tranthib\"", loginPage);
+        Assert.DoesNotContain("Matkhau@1", loginPage);
         var response = await client.GetAsync("/logout");
         Assert.Equal("/", response.Headers.Location.OriginalString);
         Assert.DoesNotContain("tranthib", await Page(client, "/"));

@@ -83,7 +83,7 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
                         if (requestModel.RememberMe)
                         {
                             HttpContext.Response.Cookies.Append("username", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(requestModel.Username)), new CookieOptions() { Expires = DateTime.Now.AddYears(1) });
-                            HttpContext.Response.Cookies.Append("password", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(requestModel.Password)), new CookieOptions() { Expires = DateTime.Now.AddYears(1) });
+                            HttpContext.Response.Cookies.Delete("password");
                         }
                         var redirectUrl = $"/?title={HttpUtility.UrlEncode("Đăng nhập thành công")}";
                         return LocalRedirect(redirectUrl);
