@@ -43,12 +43,12 @@ public class UserAuthTests : IClassFixture<UserAuthTests.Host>
 
     private static async Task<string> Page(HttpClient client, string url) => WebUtility.HtmlDecode(await client.GetStringAsync(url));
 
-    private static async Task<string> Register(HttpClient client, string userName, string email, string password = "Matkhau@1") =>
+    private static async Task<string> Register(HttpClient client, string userName, string email, string password = "Matkhau@1", string returnUrl = "dang-ky") =>
         await Post(client, "/Authentication/Register", ("UserName", userName), ("Name", "Nguyễn Văn A"), ("Email", email),
-            ("PhoneNumber", "0901234567"), ("Password", password), ("PasswordConfirm", password), ("returnUrl", "dang-ky"));
+            ("PhoneNumber", "0901234567"), ("Password", password), ("PasswordConfirm", password), ("returnUrl", returnUrl));
 
-    private static Task<string> Login(HttpClient client, string userName, string password, bool rememberMe = false) =>
-        Post(client, "/dang-nhap", ("Username", userName), ("Password", password), ("RememberMe", rememberMe.ToString()), ("returnUrl", "dang-nhap"));
+    private static Task<string> Login(HttpClient client, string userName, string password, bool rememberMe = false, string returnUrl = "dang-nhap") =>
+        Post(client, "/dang-nhap", ("Username", userName), ("Password", password), ("RememberMe", rememberMe.ToString()), ("returnUrl", returnUrl));
 
     [Fact]
     public async Task RegisterWithEmptyFormReportsTheLastFailedCheck()
@@ -102,6 +102,7 @@ public class UserAuthTests : IClassFixture<UserAuthTests.Host>
         var client = NewClient();
         await Register(client, "phamvand", "vand@example.com");
         Assert.Equal("/dang-ky?returnUrl=dang-ky&error=Thông tin đăng ký chưa chính xác!", await Register(client, "phamvand", "khac@example.com"));
+        Assert.Equal("/dang-ky?returnUrl=/dang-ky&error=Thông tin đăng ký chưa chính xác!", await Register(client, "phamvand", "khac@example.com", returnUrl: "/dang-ky"));
         Assert.Equal($"/dang-ky?returnUrl=dang-ky&error={ValidationConstants.Message_PasswordInvaid}", await Register(client, "hoangvane", "vane@example.com", "khongdacbiet"));
     }
 
@@ -111,6 +112,7 @@ public class UserAuthTests : IClassFixture<UserAuthTests.Host>
         var client = NewClient();
         await Register(client, "vuthif", "thif@example.com");
         Assert.Equal("/dang-nhap?returnUrl=dang-nhap&error=Tên đăng nhập hoặc mật khẩu không chính xác", await Login(client, "vuthif", "Sai@sai1"));
+        Assert.Equal("/dang-nhap?returnUrl=/dang-nhap&error=Tên đăng nhập hoặc mật khẩu không chính xác", await Login(client, "vuthif", "Sai@sai1", returnUrl: "/dang-nhap"));
         Assert.Equal($"/dang-nhap?returnUrl=dang-nhap&error={ValidationConstants.Message_PasswordInvaid}", await Login(client, "vuthif", "khongdacbiet"));
     }
 

@@ -93,13 +93,13 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
                         error = "Tên đăng nhập hoặc mật khẩu không chính xác";
                     }
                 }
-                var errorUrl = $"/{returnUrl}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode(error)}";
+                var errorUrl = $"/{returnUrl?.TrimStart('/')}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode(error)}";
                 return LocalRedirect(errorUrl);
             }
             catch (Exception ex)
             {
                 _logger.LogError("", ex);
-                var errorUrl = $"/{returnUrl}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode("Lỗi không xác định")}";
+                var errorUrl = $"/{returnUrl?.TrimStart('/')}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode("Lỗi không xác định")}";
                 return LocalRedirect(errorUrl);
             }
         }
@@ -188,13 +188,13 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
                         error = "Thông tin đăng ký chưa chính xác!";
                 }
 
-                var errorUrl = $"/{returnUrl}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode(error)}";
+                var errorUrl = $"/{returnUrl?.TrimStart('/')}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode(error)}";
                 return LocalRedirect(errorUrl);
             }
             catch (Exception ex)
             {
                 _logger.LogError("", ex);
-                var errorUrl = $"/{returnUrl}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode(ex.Message)}";
+                var errorUrl = $"/{returnUrl?.TrimStart('/')}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode(ex.Message)}";
                 return LocalRedirect(errorUrl);
             }
         }
