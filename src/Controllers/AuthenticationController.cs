@@ -98,7 +98,7 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError("", ex);
+                _logger.LogError(ex, "");
                 var errorUrl = $"/{returnUrl?.TrimStart('/')}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode("Lỗi không xác định")}";
                 return LocalRedirect(errorUrl);
             }
@@ -128,7 +128,7 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError("", ex);
+                _logger.LogError(ex, "");
                 return LocalRedirect("/home/error");
             }
         }
@@ -193,7 +193,7 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError("", ex);
+                _logger.LogError(ex, "");
                 var errorUrl = $"/{returnUrl?.TrimStart('/')}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode(ex.Message)}";
                 return LocalRedirect(errorUrl);
             }
@@ -241,7 +241,7 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError("", ex);
+                _logger.LogError(ex, "");
                 var errorUrl = $"{portalSetting.UserPasswordRecoveryUrl}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode("Lỗi không xác định")}";
                 return LocalRedirect(errorUrl);
             }
@@ -307,7 +307,7 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
             }
             catch (Exception ex)
             {
-                _logger.LogError("", ex);
+                _logger.LogError(ex, "");
                 var errorUrl = $"{portalSetting.UserPasswordRecoveryUrl}?returnUrl={returnUrl}&error={HttpUtility.UrlEncode("Lỗi không xác định")}";
                 return LocalRedirect(errorUrl);
             }
