@@ -265,29 +265,29 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
                     var res = await _userService.FindUserByEmailAsync(appId, viewModel.Email);
                     if (res != null)
                     {
-                        var user = new ForgotPasswordModel()
+                        var forgotPasswordModel = new ForgotPasswordModel()
                         {
                             Email = viewModel.Email,
                             Language = "vn"
                         };
-                        var sendmail = await _emailIdentity.SendRecoverPasswordEmail(appId, user);
+                        var sendmail = await _emailIdentity.SendRecoverPasswordEmail(appId, forgotPasswordModel);
                         if (sendmail)
                         {
                             var email = res.Email;
-                            int leng = email.IndexOf("@");
-                            string v1 = email.Substring(leng);
-                            string v2 = "";
-                            int vz = Math.Max(0, email.Length - v1.Length - 3);
-                            for (int i = 0; i < vz; i++)
+                            int atIndex = email.IndexOf("@");
+                            string domain = email.Substring(atIndex);
+                            string mask = "";
+                            int maskLength = Math.Max(0, email.Length - domain.Length - 3);
+                            for (int i = 0; i < maskLength; i++)
                             {
-                                v2 = v2 + "*";
+                                mask = mask + "*";
                             }
 
-                            string hideemail = email.Remove(1, vz).Insert(1, v2);
+                            string hiddenEmail = email.Remove(1, maskLength).Insert(1, mask);
                             var model = new UiNotificationViewModel
                             {
                                 Title = "Hệ thống đã gửi email để đặt lại mật khẩu!",
-                                Content = "Đã gửi email đến địa chỉ " + hideemail + " của bạn. Thực hiện theo các hướng dẫn trong email để thiết lập lại mật khẩu của bạn",
+                                Content = "Đã gửi email đến địa chỉ " + hiddenEmail + " của bạn. Thực hiện theo các hướng dẫn trong email để thiết lập lại mật khẩu của bạn",
                                 PrimaryLinkUrl = portalSetting.UserLoginPageUrl,
                                 PrimaryLinkText = "Xong",
                                 SecondaryLinkUrl = "",
