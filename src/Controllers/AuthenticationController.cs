@@ -136,7 +136,7 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
         [HttpPost]
         public async Task<IActionResult> Register(UserRegisterViewModel viewModel, string returnUrl = null)
         {
-            var appId = Guid.Parse(_configuration["ApiSettings:ApplicationId"]); ;
+            var appId = Guid.Parse(_configuration["ApiSettings:ApplicationId"]);
             var portalSetting = await _portalSettingService.GetPortalSetting(appId);
             try
             {
@@ -316,7 +316,6 @@ namespace GALREVAN.MvcModules.UserAuth.Controllers
         [Route("logout")]
         public async Task<IActionResult> Logout()
         {
-            var appId = GetApplicationId();
             await _signInManager.SignOutAsync();
             return Redirect("/");
         }
