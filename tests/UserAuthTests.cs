@@ -43,8 +43,8 @@ public class UserAuthTests : IClassFixture<UserAuthTests.Host>
 
     private static async Task<string> Page(HttpClient client, string url) => WebUtility.HtmlDecode(await client.GetStringAsync(url));
 
-    private static async Task<string> Register(HttpClient client, string userName, string email, string password = "Matkhau@1", string returnUrl = "dang-ky") =>
-        await Post(client, "/Authentication/Register", ("UserName", userName), ("Name", "Nguyễn Văn A"), ("Email", email),
+    private static Task<string> Register(HttpClient client, string userName, string email, string password = "Matkhau@1", string returnUrl = "dang-ky") =>
+        Post(client, "/Authentication/Register", ("UserName", userName), ("Name", "Nguyễn Văn A"), ("Email", email),
             ("PhoneNumber", "0901234567"), ("Password", password), ("PasswordConfirm", password), ("returnUrl", returnUrl));
 
     private static Task<string> Login(HttpClient client, string userName, string password, bool rememberMe = false, string returnUrl = "dang-nhap") =>
